@@ -6,18 +6,6 @@ namespace BraraVan
 {
 
 	/// <summary>
-	/// when active label clicked
-	/// </summary>
-	public delegate void LabelClickedHandler(
-		object sender, MouseEventArgs e);
-
-	/// <summary>
-	/// when mouse down over the active label
-	/// </summary>
-	public delegate void LabelMouseDownHandler(
-		object sender, MouseEventArgs e);
-
-	/// <summary>
 	/// CMActiveLabel
 	/// </summary>
 	public class CMActiveLabel : System.Windows.Forms.UserControl

@@ -91,47 +91,6 @@ namespace BraraVan
     };
 
     /// <summary>
-    /// Categorize list items
-    /// </summary>
-    public enum CMListItemType
-    {
-        /// <summary>
-        /// The list item is a bookmark
-        /// </summary>
-        LIT_BOOKMARK,
-
-        /// <summary>
-        /// The list item is a breakpoint
-        /// </summary>
-        LIT_BREAKPOINT,
-
-        /// <summary>
-        /// The list item is a function
-        /// </summary>
-        LIT_FUNCTION,
-
-        /// <summary>
-        /// The list item is an open document
-        /// </summary>
-        LIT_OPENDOCUMENT,
-
-        /// <summary>
-        /// The list item is the current selection
-        /// </summary>
-        LIT_CURSELECTION,
-
-        /// <summary>
-        /// The list item is a search result
-        /// </summary>
-        LIT_SEARCHRESULT,
-
-        /// <summary>
-        /// The list item is just a single line with no other information
-        /// </summary>
-        LIT_SINGLELINE
-    };
-    
-    /// <summary>
     /// The SearchItemClicked delegate for the indexed search results control
     /// </summary>
     /// <param name="sender">The ComboTreeItem that was clicked</param>

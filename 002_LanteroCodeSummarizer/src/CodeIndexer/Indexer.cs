@@ -5,7 +5,6 @@ using System.Collections;
 using Lantero.CodeSummarizer;
 using Lantero.CodeSummarizer.Tst;
 using Lantero.CodeSummarizer.FormItems;
-using Lantero.CodeSummarizer.CodeTagger;
 
 namespace Lantero.CodeSummarizer.CodeIndexer
 {

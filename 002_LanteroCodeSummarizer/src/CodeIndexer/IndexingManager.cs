@@ -3,7 +3,6 @@ using System.Collections;
 using EnvDTE;
 using Lantero.CodeSummarizer.CommonUtils;
 using Lantero.CodeSummarizer.Tst;
-using Lantero.CodeSummarizer.UserOption;
 using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Lantero.CodeSummarizer.CodeIndexer

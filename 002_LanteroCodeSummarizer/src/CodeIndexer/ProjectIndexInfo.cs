@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Lantero.CodeSummarizer.Utility;
 using Lantero.CodeSummarizer.Tst;
 
 namespace Lantero.CodeSummarizer.CodeIndexer

@@ -97,7 +97,7 @@ namespace Lantero.CodeSummarizer.CustomizedUI {
 		#endregion
 
 		public void cmSearchCtrl_ItemClicked(object sender,System.Windows.Forms.MouseEventArgs e) {
-			CMIdxSearchItem it=(CMIdxSearchItem)sender;
+			BraraVan.CMIdxSearchItem it=(BraraVan.CMIdxSearchItem)sender;
 			// SetMainControl must have been called before any click, or this throws.
 			mainControl.OnIdxSearchItem_Clicked(it.ItemText);
 			Focus();
@@ -108,7 +108,7 @@ namespace Lantero.CodeSummarizer.CustomizedUI {
 		/// </summary>
 		/// <param name="item">The search item to add</param>
 		/// <param name="redraw">True if the control should redraw itself</param>
-		public void AddItem(CMIdxSearchItem item,bool redraw){
+		public void AddItem(BraraVan.CMIdxSearchItem item,bool redraw){
 			cmSearchCtrl.AddItem(item,redraw);
 		}
 

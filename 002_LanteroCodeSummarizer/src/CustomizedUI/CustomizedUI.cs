@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
-using Lantero.CodeSummarizer.CodeSummaryMap;
 using EnvDTE;
 
 namespace Lantero.CodeSummarizer.CustomizedUI

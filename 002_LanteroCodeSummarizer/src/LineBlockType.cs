@@ -1,0 +1,9 @@
+namespace Lantero.CodeSummarizer
+{
+	/// <summary>
+	/// The kind of a LineBlock.
+	/// </summary>
+	public enum LineBlockType
+	{
+	}
+}

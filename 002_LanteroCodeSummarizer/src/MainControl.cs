@@ -1,0 +1,29 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+
+namespace Lantero.CodeSummarizer
+{
+	public class MainControl : UserControl
+	{
+		public Hashtable theProjectTable;
+		public Timer LineMarkerTimer = new Timer();
+
+		public void SetPackage(CodeSummarizer package) { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		public void MapFile(int option, string file) { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		public void MapCurSelection() { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		public void UpdateUI() { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		public void ReFresh() { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		public void SetCaretLine(int oldLine, int newLine) { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		public void AdviceTextViewEvents() { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		public void UnAdviceTextViewEvents() { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		public void ShowOpenDocuments() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
+		public void ShowFavoriteList() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
+		public void ShowFunctionList() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
+		public void ShowCodeMarkerList() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
+		public void ShowCollection() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
+		public void UpdateMarkerList() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
+		public void UpdateLists() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
+		public void OnIdxSearchItem_Clicked(string token) { throw new NotImplementedException("Search and the Find window"); }
+	}
+}

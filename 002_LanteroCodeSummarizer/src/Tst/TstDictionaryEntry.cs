@@ -1,0 +1,9 @@
+using System;
+
+namespace Lantero.CodeSummarizer.Tst
+{
+	[Serializable]
+	public class TstDictionaryEntry
+	{
+	}
+}
