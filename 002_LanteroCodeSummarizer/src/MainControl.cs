@@ -4,9 +4,17 @@ using System.Windows.Forms;
 
 namespace Lantero.CodeSummarizer
 {
-	public class MainControl : UserControl
+	public partial class MainControl : UserControl
 	{
 		public Hashtable theProjectTable;
+
+		public MainControl()
+		{
+			InitSearch();
+		}
+
+		// The search box and its popup (MainControl.Search.cs).
+		partial void InitSearch();
 		public Timer LineMarkerTimer = new Timer();
 
 		public void SetPackage(CodeSummarizer package) { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
