@@ -188,6 +188,7 @@ namespace BraraVan
 			this.label1.Text = "Label1";
 			this.label1.MouseLeave += new System.EventHandler(this.label1_MouseLeave);
 			this.label1.Click += new System.EventHandler(this.label1_Click);
+			this.label1.MouseClick += new System.Windows.Forms.MouseEventHandler(this.CMActiveLabel_MouseClick);
 			this.label1.MouseEnter += new System.EventHandler(this.label1_MouseEnter);
 			this.label1.SizeChanged += new System.EventHandler(this.label1_SizeChanged);
 			// 

@@ -23,9 +23,50 @@ namespace Lantero.CodeSummarizer
 		public bool bMultiLine;
 		public ArrayList mergedLabels = new ArrayList();
 
-		public int Width { get { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); } }
-		public int Height { get { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); } }
-		public void SetControl(System.Windows.Forms.Control control) { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
-		public void Draw(Graphics graphics) { throw new NotImplementedException("The map: MainControl, CMScrollableControl and CodeElementLabel"); }
+		private System.Windows.Forms.Control theControl;
+		private static Font labelFont = new Font("Microsoft Sans Serif", 7);
+		private string sizeText;
+		private Size textSize;
+
+		public int Width { get { return MeasureText().Width; } }
+		public int Height { get { return MeasureText().Height; } }
+
+		public void SetControl(System.Windows.Forms.Control control)
+		{
+			theControl = control;
+		}
+
+		/// <summary>
+		/// The name in a small box; a label that others were merged into tells how many it holds.
+		/// </summary>
+		public void Draw(Graphics graphics)
+		{
+			Rectangle rect = new Rectangle(Position, new Size(Width - 1, Height - 1));
+			graphics.FillRectangle(bHover ? Brushes.Gold : Brushes.LightYellow, rect);
+			graphics.DrawRectangle(bMultiLine ? Pens.DarkRed : Pens.Gray, rect);
+			graphics.DrawString(LabelText(), labelFont, Brushes.Black, Position.X + 2, Position.Y + 1);
+		}
+
+		private string LabelText()
+		{
+			if (mergedLabels.Count > 0)
+				return Name + " (+" + mergedLabels.Count + ")";
+			return Name;
+		}
+
+		// The size is measured again only when the text changes.
+		private Size MeasureText()
+		{
+			string text = LabelText();
+			if (text != sizeText)
+			{
+				SizeF size;
+				using (Graphics graphics = theControl.CreateGraphics())
+					size = graphics.MeasureString(text, labelFont);
+				textSize = new Size((int)size.Width + 4, (int)size.Height + 2);
+				sizeText = text;
+			}
+			return textSize;
+		}
 	}
 }

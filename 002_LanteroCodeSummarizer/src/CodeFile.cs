@@ -978,14 +978,14 @@ namespace Lantero.CodeSummarizer
 				// Paths compare case-insensitively, matching how Windows treats file names.
 				if (fileInfo.FullName.ToUpper().CompareTo(bp.File.ToUpper()) == 0)
 				{
-					CodeLine cline = GetDocLine(bp.FileLine);
+					CodeLine cline = GetDocLine(bp.FileLine - 1);
 					if (cline != null)
 					{
 						CodeMarker codemark = new CodeMarker();
 						codemark.markType = CMMarkerType.CMMARKER_BREAKPOINT;
-						codemark.textSpan.iStartLine = bp.FileLine;
+						codemark.textSpan.iStartLine = bp.FileLine - 1;
 						codemark.textSpan.iStartIndex = 0;
-						codemark.textSpan.iEndLine = bp.FileLine;
+						codemark.textSpan.iEndLine = bp.FileLine - 1;
 						codemark.textSpan.iEndIndex = 0;
 						// markerData is 1 for an enabled breakpoint and 0 for a disabled one.
 						codemark.markerData = 1;
