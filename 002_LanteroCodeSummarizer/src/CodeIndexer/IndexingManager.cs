@@ -46,9 +46,12 @@ namespace Lantero.CodeSummarizer.CodeIndexer
 
         public void Start()
         {
-            if (mainControl.theProjectTable != null && mainControl.theProjectTable.Count == 0)
+            if (mainControl.theProjectTable != null && mainControl.theProjectTable.Count > 0)
             {
-
+                // A thread runs only once, so a later Start (e.g. for a new solution) needs a new one.
+                if (indexingThread.ThreadState != System.Threading.ThreadState.Unstarted)
+                    indexingThread = new System.Threading.Thread(new System.Threading.ThreadStart(IndexingThreadFunc));
+                indexingThread.Start();
             }
         }
 
