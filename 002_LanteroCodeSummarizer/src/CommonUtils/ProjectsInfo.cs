@@ -58,7 +58,6 @@ namespace Lantero.CodeSummarizer.CommonUtils
 				// Only the out flag is used here; the returned kind name is discarded.
 				GetProjectKind(prj.Kind, out bskip);
 				if(bskip){
-					NavigateProjectItems(prj.ProjectItems, new ProjectEntry()); // a solution folder's own projects still count
 					return ;
 				}
 			
