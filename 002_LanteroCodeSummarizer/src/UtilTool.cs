@@ -23,7 +23,7 @@ namespace Lantero.CodeSummarizer
 			try
 			{
 
-				RegistryKey keyPackAge = hkLocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0\Packages\{224ad1aa-7b93-4a27-a74a-44e45c0576d0}");
+				RegistryKey keyPackAge = hkLocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0\Packages\{224ad1aa-7b93-4a27-a74a-44e45c0576d0}");
 				
 
 				string codeBase = "";
