@@ -115,6 +115,10 @@ namespace Lantero.CodeSummarizer
 
         public void FillProjectState()
         {
+            if (prjLang == CMLanguageType.CMLanguageTypeCSharp)
+                FillCSharpProjectState();
+            else if (prjLang == CMLanguageType.CMLanguageTypeCPP && !bIsHeader)
+                FillCPPProjectState();
         }
 
 
