@@ -36,6 +36,10 @@ namespace Lantero.CodeSummarizer
 		private CheckBox searchMarkersBox;
 		private CMListCtrl listCtrl;
 		private ToolTip mapToolTip = new ToolTip();
+		// The list showing, and the line or file each of its entries points to.
+		private enum ListKind { None, OpenDocuments, Favorites, Functions, Markers, Collection }
+		private ListKind showingList = ListKind.None;
+		private Hashtable listTargets = new Hashtable();
 		private bool bUpdatingControls;
 		private bool bMovingFocalPoint;
 
@@ -71,6 +75,7 @@ namespace Lantero.CodeSummarizer
 			listCtrl = new CMListCtrl();
 			listCtrl.Dock = DockStyle.Bottom;
 			listCtrl.Height = 140;
+			listCtrl.MouseClick += new MouseEventHandler(OnList_MouseClick);
 			Splitter splitter = new Splitter();
 			splitter.Dock = DockStyle.Bottom;
 
@@ -157,6 +162,11 @@ namespace Lantero.CodeSummarizer
 			{
 				if (theCodeFile == null)
 					return;
+				if (theCodeFile.bIsCollection)
+				{
+					ShowCollection();
+					return;
+				}
 				path = theCodeFile.fileInfo.FullName;
 			}
 
@@ -238,8 +248,13 @@ namespace Lantero.CodeSummarizer
 				fileLabel.Text = theCodeFile.fileInfo.Name;
 				fileLabel.MainTip = theCodeFile.fileInfo.FullName;
 			}
+			else
+			{
+				fileLabel.Text = "Collection";
+				fileLabel.MainTip = "The favorites of the mapped files";
+			}
 
-			if (vp.currentLineIndex == -1)
+			if (vp.currentLineIndex == -1 && !theCodeFile.bIsCollection)
 			{
 				theCodeView.ShowViewPort();
 				theCodeView.ShowCaretLine();
@@ -336,7 +351,16 @@ namespace Lantero.CodeSummarizer
 		/// </summary>
 		private void OnMap_MouseDown(object sender, MouseEventArgs e)
 		{
-			if (shownFile == null || e.Button != MouseButtons.Left)
+			if (shownFile == null)
+				return;
+			if (e.Button == MouseButtons.Right)
+			{
+				int favLine = theCodeView.PageCorrdToApproxLineIndex(e.Location);
+				if (favLine >= 0 && !shownFile.bIsCollection)
+					ToggleFavorite(shownFile, favLine);
+				return;
+			}
+			if (e.Button != MouseButtons.Left)
 				return;
 			if (e.X <= theCodeView.MarginX)
 			{
@@ -446,7 +470,7 @@ namespace Lantero.CodeSummarizer
 		/// </summary>
 		private void OnFontZoom_ValueChanged(object sender, EventArgs e)
 		{
-			if (bUpdatingControls)
+			if (bUpdatingControls || shownFile == null)
 				return;
 			theCodeView.setPinPosition();
 			theCodeView.SetFontZoomValue((int)fontZoom.Value);
@@ -455,7 +479,7 @@ namespace Lantero.CodeSummarizer
 
 		private void OnElementZoom_ValueChanged(object sender, EventArgs e)
 		{
-			if (bUpdatingControls)
+			if (bUpdatingControls || shownFile == null)
 				return;
 			theCodeView.setPinPosition();
 			theCodeView.SetElementZoomValue((int)elementZoom.Value);
@@ -464,6 +488,9 @@ namespace Lantero.CodeSummarizer
 
 		private void OnZoomChanged()
 		{
+			// Labels take their places again when drawn; until then none is hit where it was.
+			foreach (CodeElementLabel label in shownFile.codeLabels)
+				label.Position = Point.Empty;
 			theCodeView.CalculateDocSize();
 			theCodeView.setScrollForPinPosition();
 			mapControl.Invalidate();
@@ -495,18 +522,211 @@ namespace Lantero.CodeSummarizer
 			}
 		}
 
-		public void ShowOpenDocuments() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
-		public void ShowFavoriteList() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
-		public void ShowFunctionList() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
-		public void ShowCodeMarkerList() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
-		public void ShowCollection() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
-		public void UpdateMarkerList()
+		#region Lists and collection
+
+		private void BeginList(ListKind kind)
 		{
+			showingList = kind;
+			listCtrl.DeleteAllItems(true);
+			listTargets.Clear();
 		}
 
+		private void AddListItem(CMListItemType type, string text, string tip, string exText, object target)
+		{
+			CMListItem item = new CMListItem();
+			item.Type = type;
+			item.ItemText = text;
+			item.MainTip = tip;
+			item.ItemExText = exText;
+			listCtrl.AddItem(item, true);
+			listTargets[item] = target;
+		}
+
+		private void AddLineItem(CMListItemType type, int line)
+		{
+			string text = theCodeFile.GetDocLineText(line).Trim();
+			AddListItem(type, text, text, (line + 1).ToString(), line);
+		}
+
+		/// <summary>
+		/// A click on an open document maps it; a click on any other entry goes to its line.
+		/// </summary>
+		private void OnList_MouseClick(object sender, MouseEventArgs e)
+		{
+			int part;
+			int index = listCtrl.LineHitTest(e.Location, out part);
+			CMListItem item = listCtrl.GetItem(index);
+			if (item == null || listTargets[item] == null)
+				return;
+			if (showingList == ListKind.OpenDocuments)
+				MapFile(2, (string)listTargets[item]);
+			else
+				GoToLine((int)listTargets[item]);
+		}
+
+		/// <summary>
+		/// Makes the line current in the map and moves the editor there.
+		/// </summary>
+		private void GoToLine(int line)
+		{
+			theCodeView.GoToLine(line);
+			theCodeView.setCurrentLine(theCodeView.LineIndexToPageCoordinates(line));
+			theCodeView.GoToVsDocLine(line);
+			mapControl.Invalidate();
+		}
+
+		public void ShowOpenDocuments()
+		{
+			BeginList(ListKind.OpenDocuments);
+			DTE dte = (DTE)Package.GetGlobalService(typeof(DTE));
+			if (dte == null)
+				return;
+			foreach (Document doc in dte.Documents)
+				AddListItem(CMListItemType.LIT_OPENDOCUMENT, doc.Name, doc.FullName, "", doc.FullName);
+		}
+
+		public void ShowFavoriteList()
+		{
+			BeginList(ListKind.Favorites);
+			if (theCodeFile == null)
+				return;
+			foreach (FavoriteItem fav in theCodeFile.favoriteList)
+				AddLineItem(fav.Type == FavoriteLineType.FLT_FUNCTION ? CMListItemType.LIT_FUNCTION : CMListItemType.LIT_SINGLELINE, fav.LineNum);
+		}
+
+		public void ShowFunctionList()
+		{
+			BeginList(ListKind.Functions);
+			if (theCodeFile == null)
+				return;
+			foreach (CMCodeElement func in theCodeFile.funcList)
+				AddListItem(CMListItemType.LIT_FUNCTION, func.Name, func.FullName, (func.textSpan.iStartLine + 1).ToString(), func.textSpan.iStartLine);
+		}
+
+		public void ShowCodeMarkerList()
+		{
+			BeginList(ListKind.Markers);
+			if (theCodeFile == null)
+				return;
+			AddMarkerItems(CMListItemType.LIT_BOOKMARK, theCodeFile.bookmarkList);
+			AddMarkerItems(CMListItemType.LIT_BREAKPOINT, theCodeFile.breakpointList);
+			AddMarkerItems(CMListItemType.LIT_CURSELECTION, theCodeFile.curSelMarkList);
+			AddMarkerItems(CMListItemType.LIT_SEARCHRESULT, theCodeFile.searchMarkList);
+		}
+
+		private void AddMarkerItems(CMListItemType type, ArrayList markers)
+		{
+			foreach (CodeMarker marker in markers)
+				AddLineItem(type, marker.textSpan.iStartLine);
+		}
+
+		/// <summary>
+		/// A right-click on a favorite line removes it; on any other line it adds the line, or the
+		/// whole function when the line is a function's first.
+		/// </summary>
+		private void ToggleFavorite(CodeFile codeFile, int line)
+		{
+			int index = 0;
+			while (index < codeFile.favoriteList.Count && ((FavoriteItem)codeFile.favoriteList[index]).LineNum < line)
+				index++;
+			if (index < codeFile.favoriteList.Count && ((FavoriteItem)codeFile.favoriteList[index]).LineNum == line)
+			{
+				codeFile.favoriteList.RemoveAt(index);
+			}
+			else
+			{
+				FavoriteItem fav = new FavoriteItem();
+				fav.LineNum = line;
+				fav.Type = codeFile.IsFunctionFirstLine(line) ? FavoriteLineType.FLT_FUNCTION : FavoriteLineType.FLT_SINGLELINE;
+				codeFile.favoriteList.Insert(index, fav);
+			}
+			ShowFavoriteList();
+		}
+
+		/// <summary>
+		/// Maps the favorites of every file mapped in this window as one file: a function favorite
+		/// brings its function's lines, a line favorite its line. Each line remembers where it
+		/// came from, so the editor goes back to its own file.
+		/// </summary>
+		public void ShowCollection()
+		{
+			CodeFile collection = new CodeFile(theCodeTags);
+			collection.theMainControl = this;
+			collection.bIsCollection = true;
+			BeginList(ListKind.Collection);
+
+			ArrayList paths = new ArrayList(theCodeFiles.Keys);
+			paths.Sort();
+			foreach (string path in paths)
+			{
+				CodeFile codeFile = (CodeFile)theCodeFiles[path];
+				foreach (FavoriteItem fav in codeFile.favoriteList)
+				{
+					int endLine = fav.LineNum;
+					CodeLine firstLine = codeFile.GetDocLine(fav.LineNum);
+					if (firstLine == null)
+						continue;
+					if (fav.Type == FavoriteLineType.FLT_FUNCTION && firstLine.insideCodeElement != null)
+						endLine = firstLine.insideCodeElement.textSpan.iEndLine;
+					if (collection.GetLineCount() == 0)
+						collection.languageType = codeFile.languageType;
+					AddListItem(fav.Type == FavoriteLineType.FLT_FUNCTION ? CMListItemType.LIT_FUNCTION : CMListItemType.LIT_SINGLELINE,
+						firstLine.lineText.Trim(), path, codeFile.fileInfo.Name + " " + (fav.LineNum + 1), collection.GetLineCount());
+					for (int i = fav.LineNum; i <= endLine && i < codeFile.GetLineCount(); i++)
+					{
+						CodeLine line = new CodeLine();
+						line.lineText = codeFile.GetDocLineText(i);
+						line.origFileName = codeFile.fileInfo.Name;
+						line.origFileFullName = codeFile.fileInfo.FullName;
+						line.origLineIndex = i;
+						collection.textLines.Add(line);
+					}
+				}
+			}
+			if (collection.GetLineCount() == 0)
+				AddListItem(CMListItemType.LIT_SINGLELINE, "No favorites: right-click a line of the map to add one", "", "", null);
+
+			string[] lineTexts = new string[collection.GetLineCount()];
+			for (int i = 0; i < lineTexts.Length; i++)
+				lineTexts[i] = collection.GetDocLineText(i);
+			collection.strTextStream = string.Join("\n", lineTexts);
+			collection.streamCount = collection.strTextStream.Length;
+			collection.StreamToLineMap();
+			collection.bEmpty = collection.GetLineCount() == 0;
+			if (!collection.bEmpty)
+				collection.fillCodeModelForCollection();
+
+			// The collection follows no editor view.
+			UnAdviceTextViewEvents();
+			theCodeFile = collection;
+			UpdateUI();
+		}
+
+		public void UpdateMarkerList()
+		{
+			if (showingList == ListKind.Markers)
+				ShowCodeMarkerList();
+		}
+
+		/// <summary>
+		/// Fills the showing list again from the mapped file; the collection's list goes, since
+		/// the map no longer shows it.
+		/// </summary>
 		public void UpdateLists()
 		{
+			if (showingList == ListKind.OpenDocuments)
+				ShowOpenDocuments();
+			else if (showingList == ListKind.Favorites)
+				ShowFavoriteList();
+			else if (showingList == ListKind.Functions)
+				ShowFunctionList();
+			else if (showingList == ListKind.Markers)
+				ShowCodeMarkerList();
+			else if (showingList == ListKind.Collection && !theCodeFile.bIsCollection)
+				BeginList(ListKind.None);
 		}
+
+		#endregion
 
 		public void OnIdxSearchItem_Clicked(string token) { throw new NotImplementedException("Search and the Find window"); }
 	}
