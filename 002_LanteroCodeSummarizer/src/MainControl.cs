@@ -20,21 +20,21 @@ namespace Lantero.CodeSummarizer
 
 		private CodeSummarizer thePackage;
 		// The mapped file, and the one the view shows (they differ while a large file parses).
-		private CodeFile theCodeFile;
+		internal CodeFile theCodeFile;
 		private CodeFile shownFile;
-		private CodeView theCodeView;
+		internal CodeView theCodeView;
 		// One CodeFile per mapped path; the parsers share the tag table.
-		private Hashtable theCodeFiles = new Hashtable();
+		internal Hashtable theCodeFiles = new Hashtable();
 		private Hashtable theCodeTags = new Hashtable();
 
-		private CMScrollableControl mapControl;
-		private CMFocalPoint focalPoint;
+		internal CMScrollableControl mapControl;
+		internal CMFocalPoint focalPoint;
 		private CMActiveLabel fileLabel;
-		private NumericUpDown fontZoom;
+		internal NumericUpDown fontZoom;
 		private NumericUpDown elementZoom;
 		private CheckBox curSelMarkersBox;
 		private CheckBox searchMarkersBox;
-		private CMListCtrl listCtrl;
+		internal CMListCtrl listCtrl;
 		private ToolTip mapToolTip = new ToolTip();
 		// The list showing, and the line or file each of its entries points to.
 		private enum ListKind { None, OpenDocuments, Favorites, Functions, Markers, Collection }
@@ -582,7 +582,7 @@ namespace Lantero.CodeSummarizer
 			if (dte == null)
 				return;
 			foreach (Document doc in dte.Documents)
-				AddListItem(CMListItemType.LIT_OPENDOCUMENT, doc.Name, doc.FullName, "", doc.FullName);
+				AddListItem(CMListItemType.LIT_OPENDOCUMENT, System.IO.Path.GetFileName(doc.FullName), doc.FullName, "", doc.FullName);
 		}
 
 		public void ShowFavoriteList()
