@@ -222,6 +222,8 @@ namespace Lantero.CodeSummarizer
 			theCodeView.InitCodeView(true);
 			theCodeView.bShowCurSelMarkers = vp.bShowCurSelMarkers;
 			theCodeView.bShowSearchMarkers = vp.bShowSearchMarkers;
+			// A collection follows no editor, so it shows no caret line or viewport.
+			theCodeView.bShowCaretLine = theCodeView.bShowViewPort = !theCodeFile.bIsCollection;
 			theCodeView.hightLineIndex = vp.hightLineIndex;
 			theCodeView.curSelection = vp.curSelection;
 			// The elements are new after each parse, so the current ones are found again from the
@@ -515,11 +517,7 @@ namespace Lantero.CodeSummarizer
 			DTE dte = (DTE)Package.GetGlobalService(typeof(DTE));
 			if (dte == null)
 				return;
-			foreach (Document doc in dte.Documents)
-			{
-				if (doc.FullName == shownFile.fileInfo.FullName)
-					doc.Activate();
-			}
+			dte.Documents.Open(shownFile.fileInfo.FullName, "auto", false);
 		}
 
 		#region Lists and collection
