@@ -475,8 +475,10 @@ namespace Lantero.CodeSummarizer.CodeParsers
 			table.Add("default",		eKeywordId.KEYWORD_DEFAULT);
 			table.Add("double",			eKeywordId.KEYWORD_DOUBLE);
 			table.Add("else",			eKeywordId.KEYWORD_ELSE);
+			table.Add("enum",			eKeywordId.KEYWORD_ENUM);
 			table.Add("extends",		eKeywordId.KEYWORD_EXTENDS);
 			table.Add("final",			eKeywordId.KEYWORD_FINAL);
+			table.Add("finally",		eKeywordId.KEYWORD_FINALLY);
 			table.Add("float",			eKeywordId.KEYWORD_FLOAT);
 			table.Add("for",			eKeywordId.KEYWORD_FOR);
 			table.Add("goto",			eKeywordId.KEYWORD_GOTO);

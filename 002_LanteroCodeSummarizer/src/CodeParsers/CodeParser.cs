@@ -572,11 +572,11 @@ namespace Lantero.CodeSummarizer.CodeParsers
 									bReprocess = true;
 									break;
 
-								// Not a trigraph: the third character is pushed back and the CPP
-								// unget goes back to before the first '?'.
+								// Not a trigraph: the third character is pushed back and so is the
+								// second '?', which the next call reads again.
 								default :
 									FileUnGetChar( c2 );
-									CPPUnGetChar( '?' );
+									this.ParserState.streamPos--;
 									break;
 							}
 							break;
@@ -1018,7 +1018,7 @@ namespace Lantero.CodeSummarizer.CodeParsers
 				//  We treat both plain "elif" and extended "elif?"
 				//  directives equally for simplicity.
 				//
-	  		else if( name.Substring( 0, 2 ) == "if" )
+	  		else if( name.StartsWith( "if" ) )
 		    	{
 				this.ParserState.directive.state = DirectiveState.DRCTV_IF;
 	  		}
