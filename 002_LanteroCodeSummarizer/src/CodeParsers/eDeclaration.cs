@@ -29,6 +29,7 @@ namespace Lantero.CodeSummarizer.CodeParsers
 		DECL_SWITCHBLOCK,
 		DECL_TRYBLOCK,
 		DECL_CATCHBLOCK,
-		DECL_FINALLYBLOCK
+		DECL_FINALLYBLOCK,
+		DECL_NONE
 	}
 }
