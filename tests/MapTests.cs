@@ -183,6 +183,9 @@ namespace Lantero.CodeSummarizer.Tests
 				Assert.True(col > 0);
 				string expected = map.theCodeFile.GetDocLineText(11).Substring(col) + "\r\n" + map.theCodeFile.GetDocLineText(12).Substring(0, col + 1) + "\r\n";
 				Assert.Equal(expected, map.theCodeView.GetCurrentSelectionText());
+				typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(map.mapControl, new object[] { new KeyEventArgs(Keys.Control | Keys.C) });
+				Assert.Equal(expected, Clipboard.GetText());
 
 				// Hovering Area's label highlights its line.
 				CodeElementLabel label = (CodeElementLabel)map.theCodeFile.codeLabels[1];
