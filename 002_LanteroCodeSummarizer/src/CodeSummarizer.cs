@@ -104,6 +104,13 @@ namespace Lantero.CodeSummarizer
 
         public void ShowCMFindToolWindow()
         {
+            ToolWindowPane window = this.FindToolWindow(typeof(CustomizedUI.CMFindToolWindow), 0, true);
+            if ((null == window) || (null == window.Frame))
+            {
+                throw new COMException(Resources.CanNotCreateWindow);
+            }
+            IVsWindowFrame windowFrame = (IVsWindowFrame)window.Frame;
+            ErrorHandler.ThrowOnFailure(windowFrame.Show());
         }
 
         /// <summary>

@@ -32,6 +32,5 @@ namespace Lantero.CodeSummarizer
 		public void ShowCollection() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
 		public void UpdateMarkerList() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
 		public void UpdateLists() { throw new NotImplementedException("Lists and collection: open documents, functions, markers, favorites, collection"); }
-		public void OnIdxSearchItem_Clicked(string token) { throw new NotImplementedException("Search and the Find window"); }
 	}
 }
