@@ -30,13 +30,16 @@ namespace Lantero.CodeSummarizer
 
 			searchFrm = new CustomizedUI.CMSearchFrm();
 			searchFrm.SetMainControl(this);
+			// Mono frames a borderless form that hides its icon; the popup, which takes its list's
+			// height, would then shrink by that frame at each item added.
+			searchFrm.ShowIcon = true;
 			// CMSearchFrm owns its project chooser; a click there searches again in that project.
 			((CustomizedUI.CMSelectProjectFrm)searchFrm.OwnedForms[0]).ProjectClicked += new Action<string>(OnProjectClicked);
 		}
 
 		/// <summary>
-		/// Called by MapFile on every map; only the first call builds the project table, lists its
-		/// projects in the popup and starts indexing them.
+		/// MapFile calls it when it has mapped a file; only the first call builds the project table,
+		/// lists its projects in the popup and starts indexing them.
 		/// </summary>
 		void StartIndexing()
 		{
@@ -111,7 +114,6 @@ namespace Lantero.CodeSummarizer
 			searchFrm.StartPosition = FormStartPosition.Manual;
 			searchFrm.Location = searchBox.PointToScreen(new Point(0, searchBox.Height));
 			searchFrm.Show(this);
-			searchFrm.Invalidate(true);
 		}
 
 		private void AddSearchItems(CMIdxSearchItemCategory category, ArrayList exact, ArrayList near, ArrayList part)

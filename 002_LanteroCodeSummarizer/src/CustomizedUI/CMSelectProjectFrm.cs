@@ -19,12 +19,10 @@ namespace Lantero.CodeSummarizer.CustomizedUI
 			listBox.Dock = DockStyle.Fill;
 			listBox.BorderStyle = BorderStyle.FixedSingle;
 			listBox.IntegralHeight = false;
-			listBox.MouseClick += new MouseEventHandler(OnListBox_MouseClick);
+			listBox.MouseUp += new MouseEventHandler(OnListBox_MouseUp);
 			Controls.Add(listBox);
 
 			FormBorderStyle = FormBorderStyle.None;
-			ControlBox = false;
-			ShowIcon = false;
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.Manual;
 			ClientSize = new System.Drawing.Size(150, 4);
@@ -41,7 +39,7 @@ namespace Lantero.CodeSummarizer.CustomizedUI
 			listBox.SelectedIndex = index;
 		}
 
-		private void OnListBox_MouseClick(object sender, MouseEventArgs e)
+		private void OnListBox_MouseUp(object sender, MouseEventArgs e)
 		{
 			int index = listBox.IndexFromPoint(e.Location);
 			if (index < 0)
