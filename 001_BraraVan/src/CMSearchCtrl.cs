@@ -1323,9 +1323,12 @@ namespace BraraVan
 		#region callback functions
 		protected override void WndProc (ref Message msg)
 		{
+			// Default handling runs first: under Mono an invalidation made while the non-client
+			// area paints leaves the control never painted again.
+			base.WndProc (ref msg);
 			switch (msg.Msg) 
 			{
-				// Every non-client repaint also invalidates the whole client area before default
+				// Every non-client repaint also invalidates the whole client area after default
 				// handling runs.
 				case (int) 0x0085: //NCPaint
 					this.Invalidate();
@@ -1333,7 +1336,6 @@ namespace BraraVan
 					break;
 				
 			}
-			base.WndProc (ref msg);
 		}
 		/// <summary>
 		/// Paint Handler.
