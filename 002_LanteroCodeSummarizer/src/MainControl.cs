@@ -187,6 +187,7 @@ namespace Lantero.CodeSummarizer
 				return;
 			}
 			theCodeFiles[path] = codeFile;
+			StartIndexing();
 
 			// Large files parse on CodeFile's thread, which calls UpdateUI and UpdateLists itself.
 			if (codeFile.GetLineCount() < 10000)
@@ -725,7 +726,5 @@ namespace Lantero.CodeSummarizer
 		}
 
 		#endregion
-
-		public void OnIdxSearchItem_Clicked(string token) { throw new NotImplementedException("Search and the Find window"); }
 	}
 }
