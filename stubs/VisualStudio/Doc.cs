@@ -33,6 +33,8 @@ namespace StandIn
 		private readonly Sinks viewSinks = new Sinks();
 		private int caretLine;
 		private int topLine;
+		private string content;
+		private List<int> starts;
 
 		private class Marker
 		{
@@ -82,13 +84,13 @@ namespace StandIn
 			{
 				{ "GetLineCount", a => { a[0] = Starts().Count; return null; } },
 				{ "GetLengthOfLine", a => { a[1] = LineText((int)a[0]).Length; return null; } },
-				{ "GetLineText", a => { int start = Pos((int)a[0], (int)a[1]); a[4] = Box.Text.Substring(start, Pos((int)a[2], (int)a[3]) - start); return null; } },
+				{ "GetLineText", a => { int start = Pos((int)a[0], (int)a[1]); a[4] = Content.Substring(start, Pos((int)a[2], (int)a[3]) - start); return null; } },
 				{ "CreateEditPoint", a => { a[2] = EditPoint((int)a[0], (int)a[1]); return null; } },
 				{ "CreateLineMarker", a => CreateLineMarker((int)a[0], (int)a[1], (int)a[2], (IVsTextLineMarker[])a[6]) },
 				{ "FindMarkerByLineIndex", a => FindMarker((int)a[0], (int)a[1], (int)a[2], a) },
 				{ "EnumMarkers", a => { a[6] = MarkerEnum(); return null; } },
-				{ "GetSize", a => { a[0] = Box.Text.Length; return null; } },
-				{ "GetStream", a => { char[] text = (Box.Text.Substring((int)a[0], (int)a[1]) + "\0").ToCharArray(); Marshal.Copy(text, 0, (IntPtr)a[2], text.Length); return null; } },
+				{ "GetSize", a => { a[0] = Content.Length; return null; } },
+				{ "GetStream", a => { char[] text = (Content.Substring((int)a[0], (int)a[1]) + "\0").ToCharArray(); Marshal.Copy(text, 0, (IntPtr)a[2], text.Length); return null; } },
 				{ "FindConnectionPoint", a => { a[1] = textSinks.Point; return null; } }
 			}, typeof(IVsTextStream), typeof(IConnectionPointContainer));
 			View = Fake.Make<IVsTextView>(new Members
@@ -200,6 +202,8 @@ namespace StandIn
 
 		private void Changed()
 		{
+			content = null;
+			starts = null;
 			int line = CaretLine;
 			TextLineChange[] change = { new TextLineChange { iStartLine = line, iOldEndLine = line, iNewEndLine = line } };
 			textSinks.Fire<IVsTextLinesEvents>(s => s.OnChangeLineText(change, 1));
@@ -210,13 +214,31 @@ namespace StandIn
 		/// </summary>
 		private List<int> Starts()
 		{
-			string text = Box.Text;
-			List<int> starts = new List<int> { 0 };
-			for (int i = text.IndexOf('\n'); i >= 0; i = text.IndexOf('\n', i + 1))
+			if (starts == null)
 			{
-				starts.Add(i + 1);
+				string text = Content;
+				starts = new List<int> { 0 };
+				for (int i = text.IndexOf('\n'); i >= 0; i = text.IndexOf('\n', i + 1))
+				{
+					starts.Add(i + 1);
+				}
 			}
 			return starts;
+		}
+
+		/// <summary>
+		/// The box's text, read once per change: the text box builds it anew on every read.
+		/// </summary>
+		private string Content
+		{
+			get
+			{
+				if (content == null)
+				{
+					content = Box.Text;
+				}
+				return content;
+			}
 		}
 
 		private int LineOf(int pos)
@@ -234,8 +256,8 @@ namespace StandIn
 		private string LineText(int line)
 		{
 			List<int> starts = Starts();
-			int end = line + 1 < starts.Count ? starts[line + 1] - 1 : Box.Text.Length;
-			return Box.Text.Substring(starts[line], end - starts[line]).TrimEnd('\r');
+			int end = line + 1 < starts.Count ? starts[line + 1] - 1 : Content.Length;
+			return Content.Substring(starts[line], end - starts[line]).TrimEnd('\r');
 		}
 
 		/// <summary>
@@ -255,7 +277,7 @@ namespace StandIn
 		private string Text(int from, EnvDTE.EditPoint other)
 		{
 			int to = Pos(other.Line - 1, other.LineCharOffset - 1);
-			return Box.Text.Substring(Math.Min(from, to), Math.Abs(to - from));
+			return Content.Substring(Math.Min(from, to), Math.Abs(to - from));
 		}
 
 		private object CreateLineMarker(int type, int line, int index, IVsTextLineMarker[] result)
