@@ -1,7 +1,5 @@
-using System;
 using System.Collections;
 using System.IO;
-using System.Windows.Forms;
 using BraraVan;
 using Lantero.CodeSummarizer.CodeParsers;
 using Microsoft.VisualStudio.TextManager.Interop;

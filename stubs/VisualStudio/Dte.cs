@@ -2,7 +2,6 @@
 // state: the open tabs (Documents, ActiveDocument), the solution made of the files given at start (one
 // project per folder, C# or Visual C++ after its files; a file opened later joins a Miscellaneous Files
 // project) and the debugger's breakpoints (FileLine 1-based, as in Visual Studio), toggled by F9.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
