@@ -41,7 +41,6 @@ namespace StandIn
 			EnvDTE.Documents documents = Fake.Make<EnvDTE.Documents>(new Members
 			{
 				{ "GetEnumerator", a => host.Docs.Select(d => d.Document).ToList().GetEnumerator() },
-				{ "get_Count", a => host.Docs.Count },
 				{ "Open", a => host.Open((string)a[0]).Document }
 			});
 			Object = Fake.Make<EnvDTE.DTE>(new Members

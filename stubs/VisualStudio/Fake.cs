@@ -27,14 +27,13 @@ namespace StandIn
 		}
 
 		/// <summary>
-		/// An EnvDTE collection over a live list: enumerable, with Count.
+		/// An EnvDTE collection over a live list: enumerable.
 		/// </summary>
 		public static T Collection<T>(Func<IList> list)
 		{
 			return Make<T>(new Members
 			{
-				{ "GetEnumerator", a => list().GetEnumerator() },
-				{ "get_Count", a => list().Count }
+				{ "GetEnumerator", a => list().GetEnumerator() }
 			});
 		}
 

@@ -111,8 +111,7 @@ namespace StandIn
 			int next = 0;
 			return Fake.Make<IEnumRunningDocuments>(new Members
 			{
-				{ "Next", a => Next(cookies, ref next, (uint[])a[1], a) },
-				{ "Reset", a => { next = 0; return null; } }
+				{ "Next", a => Next(cookies, ref next, (uint[])a[1], a) }
 			});
 		}
 
