@@ -153,10 +153,9 @@ namespace Lantero.CodeSummarizer
 			string path = file;
 			if (option == 0)
 			{
-				DTE dte = (DTE)Package.GetGlobalService(typeof(DTE));
-				if (dte == null || dte.ActiveDocument == null)
+				path = GetActiveDocumentPath();
+				if (path.Length == 0)
 					return;
-				path = dte.ActiveDocument.FullName;
 			}
 			else if (option == 1)
 			{
