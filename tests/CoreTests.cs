@@ -98,7 +98,7 @@ namespace Lantero.CodeSummarizer.Tests
 			Assert.Equal(7, last.textSpan.iEndIndex);
 			Assert.Equal(2, file.GetDocLine(0).codeMarkers.Count);
 			file.SearchText("aa");
-			Assert.Single(file.searchMarkList);
+			Assert.Equal(2, file.searchMarkList.Count);
 		}
 	}
 

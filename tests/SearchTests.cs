@@ -125,6 +125,20 @@ namespace Lantero.CodeSummarizer.Tests
 			get { return vs.Ui(() => ((CodeFile)Field(control, "theCodeFile")).searchMarkList.Count); }
 		}
 
+		// The search marks the lines hold, which the view draws: "line:column" each.
+		private string DrawnSearchMarks
+		{
+			get
+			{
+				return vs.Ui(() =>
+				{
+					CodeFile file = (CodeFile)Field(control, "theCodeFile");
+					return string.Join(" ", Enumerable.Range(0, file.GetLineCount()).SelectMany(i => file.GetDocLine(i).codeMarkers.Cast<CodeMarker>()
+						.Where(m => m.markType == CMMarkerType.CMMARKER_SEARCHRESULT).Select(m => i + ":" + m.textSpan.iStartIndex)));
+				});
+			}
+		}
+
 		private CMListCtrl FindList
 		{
 			get { return (CMListCtrl)vs.Package.findControl.Controls[0]; }
@@ -152,6 +166,22 @@ namespace Lantero.CodeSummarizer.Tests
 			Assert.Equal("count@util.cpp | coun@util.cpp | count_all@util.cpp", Column(CMIdxSearchItemCategory.ISC_CURRENTMAP));
 			vs.Ui(() => Raise(Box, "OnKeyDown", new KeyEventArgs(Keys.Escape)));
 			Assert.False(vs.Ui(() => Popup.Visible));
+		}
+
+		[Fact]
+		public void ANewSearchRemovesTheLastOnesMarks()
+		{
+			Search("count");
+			Assert.Equal("0:4 1:11", DrawnSearchMarks);
+			Search("countx");
+			Assert.Equal("", DrawnSearchMarks);
+		}
+
+		[Fact]
+		public void AHitRightAfterAnotherIsMarked()
+		{
+			Search("l");
+			Assert.Equal("0:11 0:12", DrawnSearchMarks);
 		}
 
 		[Fact]

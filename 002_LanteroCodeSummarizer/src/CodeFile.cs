@@ -1067,6 +1067,13 @@ namespace Lantero.CodeSummarizer
 
 			string upperText = text.ToUpper();
 			int nlineCount = GetLineCount();
+			// first remove old markers
+			foreach (CodeMarker mk in searchMarkList)
+			{
+				CodeLine mkline = GetDocLine(mk.textSpan.iStartLine);
+				if (mkline != null)
+					mkline.codeMarkers.Remove(mk);
+			}
 			searchMarkList.Clear();
 			for (int i = 0; i < nlineCount; i++)
 			{
@@ -1075,8 +1082,7 @@ namespace Lantero.CodeSummarizer
 				tText = tText.ToUpper();
 				int col = 0;
 				// Matching is case-insensitive because both line and search text are upper-cased.
-				// An empty search text finds column 0 and then steps one, marking every other
-				// position.
+				// The text must not be empty (the search box passes none): an empty text never advances.
 				while (col < tText.Length)
 				{
 					col = tText.IndexOf(upperText, col);
@@ -1093,10 +1099,10 @@ namespace Lantero.CodeSummarizer
 					codeMark.textSpan = curSpan;
 					cline.codeMarkers.Add(codeMark);
 					searchMarkList.Add(codeMark);
-					// Searching resumes one character past the end of a hit, so overlapping hits
-					// and a hit starting right after another are not marked. Example: "aaaa"
-					// searched for "aa" marks only column 0.
-					col += upperText.Length + 1;
+					// Searching resumes right after a hit, so a hit starting right after another is
+					// marked but overlapping hits are not. Example: "aaaa" searched for "aa" marks
+					// columns 0 and 2.
+					col += upperText.Length;
 				}
 			}
 		}
