@@ -1068,13 +1068,7 @@ namespace Lantero.CodeSummarizer
 			string upperText = text.ToUpper();
 			int nlineCount = GetLineCount();
 			// first remove old markers
-			foreach (CodeMarker mk in searchMarkList)
-			{
-				CodeLine mkline = GetDocLine(mk.textSpan.iStartLine);
-				if (mkline != null)
-					mkline.codeMarkers.Remove(mk);
-			}
-			searchMarkList.Clear();
+			RemoveMarkers(searchMarkList);
 			for (int i = 0; i < nlineCount; i++)
 			{
 				string tText = GetDocLineText(i);
@@ -1105,6 +1099,29 @@ namespace Lantero.CodeSummarizer
 					col += upperText.Length;
 				}
 			}
+		}
+
+		/// <summary>
+		/// Removes the list's markers from their lines and empties the list.
+		/// </summary>
+		protected void RemoveMarkers(ArrayList markList)
+		{
+			int j;
+			for (j = 0; j < markList.Count; j++)
+			{
+				CodeMarker mk = (CodeMarker)markList[j];
+				if (mk != null)
+				{
+					CodeLine cline2 = GetDocLine(mk.textSpan.iStartLine);
+					if (cline2 != null)
+					{
+						int sin = cline2.codeMarkers.IndexOf(mk);
+						if (sin >= 0 && sin < cline2.codeMarkers.Count)
+							cline2.codeMarkers.RemoveAt(sin);
+					}
+				}
+			}
+			markList.Clear();
 		}
 
 		/// <summary>
@@ -1206,22 +1223,7 @@ namespace Lantero.CodeSummarizer
 			curSelText = text;
 
 			// first remove old markers
-			int j;
-			for (j = 0; j < curSelMarkList.Count; j++)
-			{
-				CodeMarker mk = (CodeMarker)curSelMarkList[j];
-				if (mk != null)
-				{
-					CodeLine cline2 = GetDocLine(mk.textSpan.iStartLine);
-					if (cline2 != null)
-					{
-						int sin = cline2.codeMarkers.IndexOf(mk);
-						if (sin >= 0 && sin < cline2.codeMarkers.Count)
-							cline2.codeMarkers.RemoveAt(sin);
-					}
-				}
-			}
-			curSelMarkList.Clear();
+			RemoveMarkers(curSelMarkList);
 
 			int nfound = results.Count;
 			for (int i = 0; i < nfound; i++)
