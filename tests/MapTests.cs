@@ -187,6 +187,11 @@ namespace Lantero.CodeSummarizer.Tests
 					.Invoke(map.mapControl, new object[] { new KeyEventArgs(Keys.Control | Keys.C) });
 				Assert.Equal(expected, Clipboard.GetText());
 
+				// A click below the last line throws nothing and leaves the editor where it was.
+				Raise(map.mapControl, "OnMouseDown", MouseButtons.Left, LinePoint(map, map.theCodeFile.GetLineCount() - 1, 120) + new Size(0, 3 * map.theCodeView.lineHeight));
+				Assert.Equal(-1, map.theCodeView.currentLineIndex);
+				Assert.Equal(11, vs.Docs[0].CaretLine);
+
 				// Hovering Area's label highlights its line.
 				CodeElementLabel label = (CodeElementLabel)map.theCodeFile.codeLabels[1];
 				map.mapControl.Refresh();

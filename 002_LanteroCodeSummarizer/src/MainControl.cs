@@ -372,7 +372,8 @@ namespace Lantero.CodeSummarizer
 				return;
 			}
 			theCodeView.setCurrentLine(e.Location);
-			theCodeView.GoToVsDocLine(theCodeView.currentLineIndex);
+			if (theCodeView.currentLineIndex >= 0)
+				theCodeView.GoToVsDocLine(theCodeView.currentLineIndex);
 
 			theCodeView.SetCurSelectionNull();
 			int line = theCodeView.PageCoordinatesToLineIndex(e.Location);
