@@ -308,17 +308,21 @@ namespace Demo.App
 		[Fact]
 		public void QuestionMarksThatAreNoTrigraphComeBackOneByOne()
 		{
-			CodeFile file = Load("a ?? b", ".cs", CMLanguageType.CMLanguageTypeCSharp);
-			CodeParser parser = new CodeParser(file, CMLanguageType.CMLanguageTypeCSharp, false);
-			parser.ParserState.parseEnd = file.streamCount - 1;
-
-			string read = "";
-			for (int i = 0; i < 7; i++)
+			// Two '?' before no trigraph character, and a '?' after a backslash.
+			foreach (string text in new[] { "a ?? b", "a \\? b" })
 			{
-				int c = parser.CPPGetChar();
-				read += c == -1 ? "$" : ((char)c).ToString();
+				CodeFile file = Load(text, ".cs", CMLanguageType.CMLanguageTypeCSharp);
+				CodeParser parser = new CodeParser(file, CMLanguageType.CMLanguageTypeCSharp, false);
+				parser.ParserState.parseEnd = file.streamCount - 1;
+
+				string read = "";
+				for (int i = 0; i <= text.Length; i++)
+				{
+					int c = parser.CPPGetChar();
+					read += c == -1 ? "$" : ((char)c).ToString();
+				}
+				Assert.Equal(text + "$", read);
 			}
-			Assert.Equal("a ?? b$", read);
 		}
 	}
 }

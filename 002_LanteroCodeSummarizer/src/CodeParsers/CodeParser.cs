@@ -504,11 +504,11 @@ namespace Lantero.CodeSummarizer.CodeParsers
 							// carries on past the line break.
 							if( c2 != '\n' )
 							{
-								// A '?' may start a trigraph, so the CPP-level unget is used and
-								// the next CPPGetChar reads it again through the trigraph case.
+								// A '?' may start a trigraph; it is pushed back alone, so the next
+								// CPPGetChar reads it again through the trigraph case.
 								if( c2 == '?' )
 								{
-									this.CPPUnGetChar( c2 );
+									this.FileUnGetChar( c2 );
 								}
 								else
 								{
