@@ -57,6 +57,17 @@ namespace Lantero.CodeSummarizer.Tests
 			Assert.Equal(eKeywordId.KEYWORD_NONE, CMLanguage.LookupKeyword("Bool", CMLanguageType.CMLanguageTypeCPP));
 			Assert.Equal(eKeywordId.KEYWORD_NONE, CMLanguage.LookupKeyword("if", CMLanguageType.CMLanguageTypeVB));
 		}
+
+		[Fact]
+		public void TagTypesAreNamedPerLanguage()
+		{
+			Assert.True(CMLanguage.HasTagType(CMLanguageType.CMLanguageTypeC, (int)TagType.TT_CLASS));
+			Assert.False(CMLanguage.HasTagType(CMLanguageType.CMLanguageTypeCPP, (int)TagType.TT_METHOD));
+			Assert.True(CMLanguage.HasTagType(CMLanguageType.CMLanguageTypeCSharp, (int)TagType.TT_METHOD));
+			Assert.Equal("class", CMLanguage.GetTagTypeName(TagType.TT_CLASS, CMLanguageType.CMLanguageTypeC));
+			Assert.Equal("property", CMLanguage.GetTagTypeName(TagType.TT_PROPERTY, CMLanguageType.CMLanguageTypeCSharp));
+			Assert.Equal("", CMLanguage.GetTagTypeName(TagType.TT_PROPERTY, CMLanguageType.CMLanguageTypeCPP));
+		}
 	}
 
 	public class CodeFileTextTests

@@ -37,7 +37,7 @@ namespace Lantero.CodeSummarizer.CodeParsers
 		
 		/// <summary>
 		/// The collections must exist before the Init methods run, since those methods add straight
-		/// into them. Only the extension and header tables are filled here.
+		/// into them. The extension, header and tag tables are filled here.
 		/// </summary>
 		static CMLanguage()
 		{
@@ -54,6 +54,8 @@ namespace Lantero.CodeSummarizer.CodeParsers
 
 			InitLanguageExtension();
 			InitIncludeFileExtension();
+			InitCTagDefinition();
+			InitCSTagDefinition();
 			
 		}
 
@@ -151,14 +153,14 @@ namespace Lantero.CodeSummarizer.CodeParsers
 			if( lang==CMLanguageType.CMLanguageTypeC
 				|| lang==CMLanguageType.CMLanguageTypeCPP)
 			{
-				if (CTagDefinition.Contains(tagtype))
+				if (CTagDefinition.Contains((TagType)tagtype))
 				{
 					bHas = true;
 				}
 			}
 			else if(lang==CMLanguageType.CMLanguageTypeCSharp)
 			{
-				if (CSTagDefinition.Contains(tagtype))
+				if (CSTagDefinition.Contains((TagType)tagtype))
 				{
 					bHas = true;
 				}
@@ -526,15 +528,15 @@ namespace Lantero.CodeSummarizer.CodeParsers
 			switch(lang)
 			{
 				case CMLanguageType.CMLanguageTypeC:
-					table = KeywordTable_C;
+					table = CTagDefinition;
 					break;
 				
 				case CMLanguageType.CMLanguageTypeCPP:
-					table = KeywordTable_CPP;
+					table = CTagDefinition;
 					break;
 					
 				case CMLanguageType.CMLanguageTypeCSharp:
-					table = KeywordTable_CSharp;
+					table = CSTagDefinition;
 					break;
 
 				case CMLanguageType.CMLanguageTypeJava:
