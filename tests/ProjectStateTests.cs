@@ -190,6 +190,21 @@ namespace Lantero.CodeSummarizer.Tests
 		}
 
 		[Fact]
+		public void MacrosGivenAgainAndClrOptions()
+		{
+			// _MSC_EXTENSIONS set by hand and predefined too; __STDC__ by the settings and by /Za;
+			// plain /clr and /c ask for no pure compilation.
+			VCCLCompilerTool file = Fake.Of<VCCLCompilerTool>("PreprocessorDefinitions", "_MSC_EXTENSIONS", "CompileAs", CompileAsOptions.compileAsC,
+				"DisableLanguageExtensions", true, "AdditionalOptions", "/Za /clr /c");
+			ProjectState state = CppState(file, Fake.Of<VCCLCompilerTool>(), machineTypeOption.machineX86);
+
+			Assert.Contains("__STDC__", state.MacroDefsFixed.Keys.Cast<string>());
+			Assert.DoesNotContain("_MSC_EXTENSIONS", state.MacroDefiniations.Keys.Cast<string>());
+			Assert.Contains("_M_CEE", state.MacroDefiniations.Keys.Cast<string>());
+			Assert.DoesNotContain("_M_CEE_PURE", state.MacroDefiniations.Keys.Cast<string>());
+		}
+
+		[Fact]
 		public void UndefineAllClearsTheSettingsButNotTheOptions()
 		{
 			VCCLCompilerTool file = Fake.Of<VCCLCompilerTool>("PreprocessorDefinitions", "SETTING",

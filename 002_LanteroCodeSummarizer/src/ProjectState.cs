@@ -469,7 +469,7 @@ namespace Lantero.CodeSummarizer
             if (!MacroDefsFixed.ContainsKey("__TIMESTAMP__")) MacroDefsFixed.Add("__TIMESTAMP__", 1);
 
             //if "Disable Language Extensions" of this file is false, then 
-            MacroDefiniations.Add("_MSC_EXTENSIONS", 1);
+            if (!MacroDefiniations.ContainsKey("_MSC_EXTENSIONS")) MacroDefiniations.Add("_MSC_EXTENSIONS", 1);
 
             //if "Disable Language Extensions" of this file is true, then
             if (vcFileCompilerTool.DisableLanguageExtensions == true)
@@ -756,7 +756,7 @@ namespace Lantero.CodeSummarizer
                                (vcFileCompilerTool.CompileAs == CompileAsOptions.compileAsDefault &&
                                 fileLang == CMLanguageType.CMLanguageTypeC))
                             {
-                                MacroDefsFixed.Add("__STDC__", 1);
+                                if (!MacroDefsFixed.ContainsKey("__STDC__")) MacroDefsFixed.Add("__STDC__", 1);
                                 if (MacroDefiniations.ContainsKey("_MSC_EXTENSIONS")) MacroDefiniations.Remove("_MSC_EXTENSIONS");
                             }
                         }
@@ -813,9 +813,6 @@ namespace Lantero.CodeSummarizer
                                 if (!MacroDefiniations.ContainsKey("_M_CEE_SAFE")) MacroDefiniations.Add("_M_CEE_SAFE", 1);
                             }
                         }
-
-                        //might be not safe
-                        if (!MacroDefiniations.ContainsKey("_M_CEE_PURE")) MacroDefiniations.Add("_M_CEE_PURE", 1);
                         break;
                     default:
                         break;
