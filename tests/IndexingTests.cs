@@ -8,6 +8,7 @@ using Lantero.CodeSummarizer.CodeIndexer;
 using Lantero.CodeSummarizer.CommonUtils;
 using Lantero.CodeSummarizer.FormItems;
 using Lantero.CodeSummarizer.Tst;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Lantero.CodeSummarizer.Tests
@@ -81,6 +82,21 @@ namespace Lantero.CodeSummarizer.Tests
 			Assert.Equal("Count@a.cs count@a.cs", Hits(exact));
 			Assert.Equal("counts@a.cs mount@a.cs", Hits(near));
 			Assert.Equal("Recount@a.cs counts@a.cs", Hits(part));
+		}
+
+		[Fact]
+		public void TheInstallDirIsReadWithoutWritingTheRegistry()
+		{
+			const string key = @"SOFTWARE\Microsoft\VisualStudio\8.0\Packages\{224ad1aa-7b93-4a27-a74a-44e45c0576d0}";
+			// An empty key holds no installation: it is what a lookup that wrote the registry leaves.
+			using (RegistryKey left = Registry.LocalMachine.OpenSubKey(key))
+				if (left != null && left.ValueCount == 0)
+					Registry.LocalMachine.DeleteSubKey(key);
+			bool bRegistered = Registry.LocalMachine.OpenSubKey(key) != null;
+			IndexingManager manager = new IndexingManager(control);
+			Assert.Equal(bRegistered, Registry.LocalMachine.OpenSubKey(key) != null);
+			if (!bRegistered)
+				Assert.Equal("", manager.installDir);
 		}
 
 		[Fact]

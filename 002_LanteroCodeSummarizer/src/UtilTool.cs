@@ -12,18 +12,19 @@ namespace Lantero.CodeSummarizer
 
 		/// <summary>
 		/// Returns an empty string when the CodeBase value is empty or any step throws. A missing
-		/// value throws on the Length check and so also yields an empty string.
+		/// key or value throws and so also yields an empty string. The key is only read.
 		/// </summary>
 		public static string GetInstallDir()
 		{
 			string cmDir = "";
 
 			RegistryKey hkLocalMachine = Registry.LocalMachine;
+			RegistryKey keyPackAge = null;
         
 			try
 			{
 
-				RegistryKey keyPackAge = hkLocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0\Packages\{224ad1aa-7b93-4a27-a74a-44e45c0576d0}");
+				keyPackAge = hkLocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio\8.0\Packages\{224ad1aa-7b93-4a27-a74a-44e45c0576d0}");
 				
 
 				string codeBase = "";
@@ -41,6 +42,11 @@ namespace Lantero.CodeSummarizer
 			catch (System.Exception)
 			{
 				
+			}
+			finally
+			{
+				if (keyPackAge != null)
+					keyPackAge.Close();
 			}
 
 			return cmDir;
