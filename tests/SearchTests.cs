@@ -194,6 +194,9 @@ namespace Lantero.CodeSummarizer.Tests
 				ListBox names = (ListBox)chooser.Controls[0];
 				Assert.Equal(new[] { "app", "lib" }, names.Items.Cast<string>());
 				Assert.Equal(1, names.SelectedIndex);
+				// A new list replaces the old one.
+				Popup.SetProjects(new System.Collections.ArrayList { "app", "lib" }, 1);
+				Assert.Equal(new[] { "app", "lib" }, names.Items.Cast<string>());
 				chooser.Show(Popup);
 				Raise(names, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 3, names.GetItemRectangle(0).Y + 3, 0));
 				Assert.False(chooser.Visible);

@@ -71,8 +71,8 @@ namespace Lantero.CodeSummarizer.CustomizedUI {
 		/// <param name="prjs">Array of project names</param>
 		/// <param name="sel">index of selected project</param>
 		public void SetProjects(System.Collections.ArrayList prjs, int sel){
-			// Names are appended to the existing list, which is not cleared here; each entry must
-			// be a string or the cast throws.
+			// The names replace the existing list; each entry must be a string or the cast throws.
+			selPrjFrm.RemoveAll();
 			for (int c=0;c<prjs.Count;c++)
 				selPrjFrm.AddItem((string)prjs[c]);
 			// Selection is only made when at least one name was given.

@@ -34,6 +34,12 @@ namespace Lantero.CodeSummarizer.CustomizedUI
 			ClientSize = new System.Drawing.Size(ClientSize.Width, listBox.Items.Count * listBox.ItemHeight + 4);
 		}
 
+		public void RemoveAll()
+		{
+			listBox.Items.Clear();
+			ClientSize = new System.Drawing.Size(ClientSize.Width, 4);
+		}
+
 		public void SelectItem(int index)
 		{
 			listBox.SelectedIndex = index;
