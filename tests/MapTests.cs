@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -76,6 +77,32 @@ namespace Lantero.CodeSummarizer.Tests
 				Assert.Equal(new[] { "Twice 4", "Area 9" }, file.codeLabels.Cast<CodeElementLabel>().Select(l => l.Name + " " + l.textSpan.iStartLine));
 				Assert.Same(file.funcList[1], file.GetDocLine(6).insideOfFunction);
 				Assert.Null(file.GetDocLine(8).insideOfFunction);
+
+				// Going to line 7, as a user counts, makes index 6 current.
+				map.theCodeView.GoToLine("7");
+				Assert.Equal(6, map.theCodeView.currentLineIndex);
+				// A view made for a mapped file before it has a control measures nothing yet.
+				Assert.Equal(-1, new CodeView(file).currentLineIndex);
+			});
+		}
+
+		[Fact]
+		public void MapReadsNoMoreThanTheBuffersText()
+		{
+			Host vs = Host.Start(Sample("j/Shapes.cs", Shapes));
+			Assert.Null(vs.Exec(257));
+			vs.Ui(() =>
+			{
+				// Memory of the size the map asks for, freed full of other text just before, as it
+				// may be after other work.
+				for (int i = 0; i < 8; i++)
+				{
+					IntPtr used = Marshal.AllocCoTaskMem((Shapes.Length + 1) * 2);
+					Marshal.Copy(Enumerable.Repeat('x', Shapes.Length + 1).ToArray(), 0, used, Shapes.Length + 1);
+					Marshal.FreeCoTaskMem(used);
+				}
+				Assert.Null(vs.Exec(288));
+				Assert.Equal(Shapes, vs.Package.mainControl.theCodeFile.strTextStream);
 			});
 		}
 

@@ -467,7 +467,7 @@ namespace Lantero.CodeSummarizer
 
 				foreach (EnvDTE.Document doc in dte.Documents)
 				{
-					TextDocument txdoc = (TextDocument)doc.Object("");
+					TextDocument txdoc = doc.Object("") as TextDocument;
 					if (txdoc == null)
 						continue;
 
@@ -607,11 +607,11 @@ namespace Lantero.CodeSummarizer
 			try
 			{
 				// GetSize counts UTF-16 characters; one extra character is allocated so the buffer
-				// has room beyond the copied text, which PtrToStringUni reads up to a null
-				// character.
+				// has room beyond the copied text. GetStream writes no null after the text, so
+				// PtrToStringUni reads just the size characters copied.
 				dataPointer = Marshal.AllocCoTaskMem(((int)size + 1) * 2);
 				textStream.GetStream(0, size, dataPointer);
-				strTextStream = Marshal.PtrToStringUni(dataPointer);
+				strTextStream = Marshal.PtrToStringUni(dataPointer, size);
 			}
 			finally
 			{

@@ -119,8 +119,8 @@ namespace Lantero.CodeSummarizer
 			currentLineIndex = -1;
 			longestLine = -1;
             calculateVisLines();
-			// CalculateDocSize reads theControl unless the file is empty, so this needs SetControl
-			// to have been called first.
+			// CalculateDocSize measures with theControl, so before SetControl it leaves the size
+			// for the next call.
 			CalculateDocSize();
             if (theControl != null)
             {
@@ -278,7 +278,8 @@ namespace Lantero.CodeSummarizer
 		}
 
 		/// <summary>
-		/// The parsed number is shifted by one before use; text that does not parse is ignored.
+		/// The parsed number is 1-based and shifted down by one to a line index; text that does not
+		/// parse is ignored.
 		/// </summary>
 		public void GoToLine(string linenum)
 		{
@@ -291,7 +292,7 @@ namespace Lantero.CodeSummarizer
 			{
 				return;
 			}
-			GoToLine(num + 1);
+			GoToLine(num - 1);
 		}
 
 		/// <summary>
@@ -588,6 +589,7 @@ namespace Lantero.CodeSummarizer
 				if (documentSize.Width < 200) documentSize.Width = 200;
 				return;
 			}
+			if (theControl == null) return;
 			SizeF sizeSpace = theControl.CreateGraphics().MeasureString("X", mainFont);
 			theControl.CharWidth = (int)sizeSpace.Width;
 			Graphics graphics = theControl.CreateGraphics();

@@ -90,7 +90,7 @@ namespace StandIn
 				{ "FindMarkerByLineIndex", a => FindMarker((int)a[0], (int)a[1], (int)a[2], a) },
 				{ "EnumMarkers", a => { a[6] = MarkerEnum(); return null; } },
 				{ "GetSize", a => { a[0] = Content.Length; return null; } },
-				{ "GetStream", a => { char[] text = (Content.Substring((int)a[0], (int)a[1]) + "\0").ToCharArray(); Marshal.Copy(text, 0, (IntPtr)a[2], text.Length); return null; } },
+				{ "GetStream", a => { char[] text = Content.Substring((int)a[0], (int)a[1]).ToCharArray(); Marshal.Copy(text, 0, (IntPtr)a[2], text.Length); return null; } },
 				{ "FindConnectionPoint", a => { a[1] = textSinks.Point; return null; } }
 			}, typeof(IVsTextStream), typeof(IConnectionPointContainer));
 			View = Fake.Make<IVsTextView>(new Members
