@@ -166,6 +166,15 @@ namespace Lantero.CodeSummarizer.Tests
 			Assert.Equal("count@util.cpp | coun@util.cpp | count_all@util.cpp", Column(CMIdxSearchItemCategory.ISC_CURRENTMAP));
 			vs.Ui(() => Raise(Box, "OnKeyDown", new KeyEventArgs(Keys.Escape)));
 			Assert.False(vs.Ui(() => Popup.Visible));
+
+			// With every column hidden the popup stays away; a column shown again brings back the
+			// popup and its list.
+			vs.Ui(() => { Popup.SetMapVisible(false); Popup.SetDocVisible(false); Popup.SetPrjVisible(false); });
+			Search("count");
+			Assert.False(vs.Ui(() => Popup.Visible));
+			vs.Ui(() => Popup.SetDocVisible(true));
+			Search("count");
+			Assert.True(vs.Ui(() => Popup.Visible && SearchCtrl.Visible));
 		}
 
 		[Fact]

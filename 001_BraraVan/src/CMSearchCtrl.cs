@@ -176,10 +176,13 @@ namespace BraraVan
 				if (_mapVisible == value)
 					return;
 				_mapVisible = value;
-				// When all three columns are hidden the whole control hides. It still
-				// recalculates, and AdjustControlSize gives it width 0.
+				// When all three columns are hidden the whole control hides; it still
+				// recalculates, and AdjustControlSize gives it width 0. A column made visible
+				// shows it again.
 				if (!_mapVisible && !_docVisible && !_prjVisible)
 					Hide ();
+				else
+					Show ();
 				CalcZones ();
 				AdjustControlSize ();
 				Invalidate ();
@@ -195,6 +198,8 @@ namespace BraraVan
 				_docVisible = value;	
 				if (!_mapVisible && !_docVisible && !_prjVisible)
 					Hide ();
+				else
+					Show ();
 				CalcZones ();
 				AdjustControlSize ();
 				Invalidate ();
@@ -210,6 +215,8 @@ namespace BraraVan
 				_prjVisible = value;
 				if (!_mapVisible && !_docVisible && !_prjVisible)
 					Hide ();
+				else
+					Show ();
 				CalcZones ();
 				AdjustControlSize ();
 				Invalidate ();
@@ -586,6 +593,7 @@ namespace BraraVan
 				{
 					graphics = CreateGraphics();
 					float width = MeasureText (graphics, _hdrTextMap).Width;
+					graphics.Dispose();
 					RectangleF rect1 = new RectangleF (rectZoneMap.X+14, marginY*2, width, lineHeight);
 					if (rect1.Contains (item))
 					{
@@ -600,6 +608,7 @@ namespace BraraVan
 				{
 					graphics = CreateGraphics();
 					float width = MeasureText (graphics, _hdrTextDoc).Width;
+					graphics.Dispose();
 					RectangleF rect2 = new RectangleF (rectZoneDoc.X+14, marginY*2, width, lineHeight);
 					if (rect2.Contains (item))
 					{
@@ -614,6 +623,7 @@ namespace BraraVan
 				{
 					graphics = CreateGraphics();
 					float width = MeasureText (graphics, _hdrTextPrj).Width;
+					graphics.Dispose();
 					RectangleF rect3 = new RectangleF (rectZonePrj.X+14, marginY*2, width, lineHeight);
 					if (rect3.Contains (item))
 					{
@@ -837,7 +847,8 @@ namespace BraraVan
 				CMIdxSearchItem item = (CMIdxSearchItem)list[index];
 				PointF pointf = WorldToPageCoordinates(item.Rect.Location);
 				RectangleF rectf = new RectangleF(pointf, ClientSize);
-				rectf.Inflate(-pointf.X, pointf.Y);
+				rectf.Width -= pointf.X;
+				rectf.Height -= pointf.Y;
 				Invalidate(ToRectangle(rectf));
 
 
@@ -859,9 +870,9 @@ namespace BraraVan
 			if (list == null)
 				return -1;
 
-			ReCalcDocSize();
-
 			int index = list.Add(item);
+
+			ReCalcDocSize();
 
 			MeasureItem(item.Category, item.Group, index);
 
@@ -890,9 +901,9 @@ namespace BraraVan
 			if (index < 0 || index >= list.Count)
 				return;
 
-			ReCalcDocSize();
-
 			list.Insert(index, item);
+
+			ReCalcDocSize();
 
 			MeasureItem(item.Category, item.Group, index);
 
@@ -1295,7 +1306,7 @@ namespace BraraVan
 					_MainTextWidth,
 					lineHeight);
 			}
-			wid = MeasureText(graphics, item.ItemText).Width;
+			wid = MeasureText(graphics, item.ExtText).Width;
 			item.ExtRect = new RectangleF (item.TextRect.X + item.TextRect.Width+ 2,
 											zoneRect.Y + lineOffset,
 											wid,
@@ -1304,6 +1315,7 @@ namespace BraraVan
 										item.IconRect.Y,
 										item.IconRect.Width + item.TextRect.Width + item.ExtRect.Width + 4,
 										lineHeight);
+			graphics.Dispose();
 
 		}
 
@@ -1422,8 +1434,8 @@ namespace BraraVan
 				{
 					Rectangle rect = new Rectangle ((int)item.TextRect.X, (int)item.TextRect.Y + 2,
 						(int)item.TextRect.Width + 3, (int)item.TextRect.Height - 2);
-					graph.FillRectangle (new SolidBrush(Color.Snow), rect);
-					graph.DrawRectangle (new Pen (Color.DarkRed), rect);
+					graph.FillRectangle (Brushes.Snow, rect);
+					graph.DrawRectangle (Pens.DarkRed, rect);
 				}
 				// With a fixed MainTextWidth the text is laid out inside TextRect. Otherwise it is
 				// drawn from its location with no width limit.
@@ -1513,7 +1525,7 @@ namespace BraraVan
 				graph.DrawLine (new Pen(lineBrush), offsetX1-(int)marginX, height, offsetX1-(int)marginX, ClientRectangle.Height);
 				
 				//draw the coordinate line 
-				graph.DrawLine (new Pen(Color.DarkGray), 
+				graph.DrawLine (Pens.DarkGray, 
 					offsetX1-(int)marginX,height-1,
 					offsetX1-(int)marginX,height+1);
 			}
@@ -1537,7 +1549,7 @@ namespace BraraVan
 				graph.DrawLine (new Pen(lineBrush), offsetX2-(int)marginX, height, offsetX2-(int)marginX, ClientRectangle.Height);
 				
 				//draw the coordinate line 
-				graph.DrawLine (new Pen(Color.DarkGray), 
+				graph.DrawLine (Pens.DarkGray, 
 					offsetX2-(int)marginX,height-1,
 					offsetX2-(int)marginX,height+1);
 			}
