@@ -577,6 +577,7 @@ namespace BraraVan
 			// the bounding rectangle of the range.
 
 			rect = stringRegions[0].GetBounds(graphics);
+			graphics.Dispose();
 
 			return rect.Width;
 
@@ -617,6 +618,7 @@ namespace BraraVan
 			// Fills the shared stringFormat used by every DrawString in paint. NoClip lets text
 			// draw past its layout rectangle instead of being cut at the edge.
 			Graphics graphics = CreateGraphics();
+			graphics.Dispose();
 			float tabSize = MeasureCharWidth();
 
 			spaceWidth = (float)tabSize;
@@ -682,10 +684,10 @@ namespace BraraVan
 
 			// num
 
-			RectangleF textRect2 = MeasureText(graphics, string.Format("{0:00}", index));
+			RectangleF textRect2 = MeasureText(graphics, string.Format("{0:00}", index + 1));
 
-			// "{0:00}" pads to at least two digits: index 3 is measured as "03" and index 120 as
-			// "120".
+			// The number is measured as it is drawn, from 1 and padded by "{0:00}" to at least two
+			// digits: index 3 is measured as "04" and index 120 as "121".
 			width = textRect2.Width;
 
 			cm.NumRect = new RectangleF(marginX + cm.IconRect.Width + marginX, ypos, width, lineHeight);
@@ -694,6 +696,7 @@ namespace BraraVan
 
 			if (_MainTextWidth == 0.0f)
 			{
+				width = 0.0f;
 				if (cm.ItemText.Length > 0)
 				{
 					RectangleF textRect3 = MeasureText(graphics, cm.ItemText);
@@ -723,7 +726,7 @@ namespace BraraVan
 			// Rect's width is ExRect's right edge, measured from 0, while Rect starts at marginX.
 			// The row rectangle therefore extends marginX past the extra text.
 			cm.Rect = new RectangleF(cm.IconRect.X, ypos, cm.ExRect.X + cm.ExRect.Width, lineHeight);
-
+			graphics.Dispose();
 		}
 
 
@@ -897,7 +900,7 @@ namespace BraraVan
 
 			Pen p;
 
-			p = new Pen(Color.Blue);
+			p = Pens.Blue;
 
 			g.DrawLine(p, x, y - 5, x, y + 5);
 			g.DrawLine(p, x, y - 5, x + 5, y);
@@ -916,7 +919,7 @@ namespace BraraVan
 
 			Pen p;
 
-			p = new Pen(Color.Red);
+			p = Pens.Red;
 
 			g.DrawLine(p, x, y - 5, x, y + 5);
 			g.DrawLine(p, x, y - 5, x + 5, y);
@@ -935,12 +938,12 @@ namespace BraraVan
 
 			Pen p;
 
-			p = new Pen(Color.Red);
+			p = Pens.Red;
 
-			g.DrawLine(new Pen(Color.Yellow), x, y - 4, x, y + 4);
-			g.DrawLine(new Pen(Color.Yellow), x + 1, y - 2, x + 1, y + 2);
-			g.DrawLine(new Pen(Color.Yellow), x + 2, y - 1, x + 2, y + 1);
-			g.DrawLine(new Pen(Color.Yellow), x, y, x + 5, y);
+			g.DrawLine(Pens.Yellow, x, y - 4, x, y + 4);
+			g.DrawLine(Pens.Yellow, x + 1, y - 2, x + 1, y + 2);
+			g.DrawLine(Pens.Yellow, x + 2, y - 1, x + 2, y + 1);
+			g.DrawLine(Pens.Yellow, x, y, x + 5, y);
 		}
 
 		// draw search result
@@ -951,7 +954,7 @@ namespace BraraVan
 
 			Pen p;
 
-			p = new Pen(Color.Orange);
+			p = Pens.Orange;
 
 			g.DrawLine(p, x, y - 4, x, y + 4);
 			g.DrawLine(p, x + 1, y - 2, x + 1, y + 2);
