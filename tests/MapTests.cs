@@ -228,6 +228,20 @@ namespace Lantero.CodeSummarizer.Tests
 		}
 
 		[Fact]
+		public void ClickingTheFileNameOpensTheMappedFile()
+		{
+			MainControl map;
+			Host vs = Map(out map, Sample("k/Shapes.cs", Shapes), Sample("k/Other.cs", Shapes));
+			vs.Ui(() =>
+			{
+				vs.Select(vs.Docs[1]);
+				Control fileLabel = (Control)typeof(MainControl).GetField("fileLabel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(map);
+				Raise(fileLabel.Controls[0], "OnMouseClick", MouseButtons.Left, new Point(2, 2));
+				Assert.Equal(vs.Docs[0].FullName, vs.Active.FullName);
+			});
+		}
+
+		[Fact]
 		public void ZoomKeepsTheLineAtTheFocalPointAndEachFileKeepsItsView()
 		{
 			MainControl map;

@@ -165,6 +165,8 @@ namespace BraraVan
 			{
 				components.Dispose();
 			}
+			if (disposing)
+				mainFont.Dispose();
 			base.Dispose(disposing);
 		}
 

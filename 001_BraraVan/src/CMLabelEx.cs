@@ -75,11 +75,11 @@ namespace BraraVan
             if (_isMouseHover)
             {
                 // Text is drawn unwrapped from the client origin, in the same font in both states.
-                g.DrawString(this.Text, mainFont, new SolidBrush(Color.DarkRed), r.X, r.Y);
+                g.DrawString(this.Text, mainFont, Brushes.DarkRed, r.X, r.Y);
             }
             else
             {
-                g.DrawString(this.Text, mainFont, new SolidBrush(Color.Blue), r.X, r.Y);
+                g.DrawString(this.Text, mainFont, Brushes.Blue, r.X, r.Y);
             }
         }
         #endregion =====END EVENTS - PAINTING=====
