@@ -121,18 +121,22 @@ namespace Lantero.CodeSummarizer
 
 			myPath.AddEllipse( 0, 0, this.ClientSize.Width, this.ClientSize.Height );
 
+			Region oldRegion = this.Region;
 			this.Region = new Region(myPath);
+			if( oldRegion != null )
+				oldRegion.Dispose();
+			myPath.Dispose();
 		}
 
 		#region Drawing methods
 
 		private void DrawButton(Graphics g)
 		{
-			g.DrawEllipse(new Pen(Color.Blue), 1, 1, 8, 8);
-			g.DrawEllipse(new Pen(Color.Blue), 3, 3, 4, 4);
+			g.DrawEllipse(Pens.Blue, 1, 1, 8, 8);
+			g.DrawEllipse(Pens.Blue, 3, 3, 4, 4);
 			if (_isMouseHover)
 			{
-				g.FillEllipse(new SolidBrush(Color.Red), 3, 3, 4, 4);
+				g.FillEllipse(Brushes.Red, 3, 3, 4, 4);
 			}
 		}
 
