@@ -595,9 +595,9 @@ namespace Lantero.CodeSummarizer
 			Graphics graphics = theControl.CreateGraphics();
 			if (longestLine != -1)
 			{
-				// This branch adds no client height, unlike the first measurement, so the scroll
-				// range becomes shorter after the first call.
-				documentSize.Height = nVisibleLines * lineHeight + 2 * marginY;
+				// The client height is added as in the first measurement, so the last lines can
+				// still scroll up to the top of the control.
+				documentSize.Height = nVisibleLines * lineHeight + 2 * marginY + theControl.ClientSize.Height;
 				CodeLine codeline = theCodeFile.GetDocLine(longestLine);
 				documentSize.Width = (int)graphics.MeasureString(codeline.lineText, mainFont).Width + 2 * marginX;
 				theControl.AutoScrollMinSize = documentSize;
@@ -725,7 +725,8 @@ namespace Lantero.CodeSummarizer
 
 						Color col = Color.FromArgb(opacity, red, green, blue);
 						RectangleF rect = new RectangleF(posStart, new Size(x2, lineHeight));
-						graphics.FillRectangle(new SolidBrush(col), rect);
+						using (SolidBrush brush = new SolidBrush(col))
+							graphics.FillRectangle(brush, rect);
 					}
 			
                 }
@@ -742,7 +743,8 @@ namespace Lantero.CodeSummarizer
 
                     Color col = Color.FromArgb(opacity, red, green, blue);
                     Rectangle rect = new Rectangle(posStart, new Size(x2, lineHeight));
-                    graphics.FillRectangle(new SolidBrush(col), rect);
+                    using (SolidBrush brush = new SolidBrush(col))
+                        graphics.FillRectangle(brush, rect);
                 }
 
 				// draw the caret line
@@ -896,12 +898,12 @@ namespace Lantero.CodeSummarizer
             Pen pen = new Pen(col);
             if (elm.Type == CMElementType.cmCMElementNamespace)
             {
-                pen = new Pen(Color.LightCoral);
+                pen.Color = Color.LightCoral;
                 pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
             }
             else if (elm.Type == CMElementType.cmCMElementClass)
             {
-                pen = new Pen(Color.LightCoral);
+                pen.Color = Color.LightCoral;
                 pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
             }
 
@@ -928,6 +930,7 @@ namespace Lantero.CodeSummarizer
                 Point pend1 = new Point(point0.X + abPos, point0.Y + lineHeight);
                 graphics.DrawLine(pen, pstart1, pend1);
             }
+            pen.Dispose();
 
             DoDrawOutLiners(graphics, point0, index, elm.Parent);
         }
@@ -947,12 +950,16 @@ namespace Lantero.CodeSummarizer
 		{
 			// Let's set the line label info
 			if (!bShowLineLabel) return;
-			// The merge lists are rebuilt on each paint, so they are emptied before the pass.
+			// The merge lists and marks are rebuilt on each paint, so they are emptied before the
+			// pass.
 			for ( int i = 0; i < lineLabels.Count; i++)
 			{
                 CodeElementLabel codeLabel = (CodeElementLabel)lineLabels[i];
                 if (codeLabel != null)
+                {
 				    codeLabel.mergedLabels.Clear();
+				    codeLabel.bMerged = false;
+                }
 			}
 			int nPrevY = 0;
 			for (int index = 0; index < lineLabels.Count; index++)
@@ -1128,6 +1135,7 @@ namespace Lantero.CodeSummarizer
 			strFormat.SetMeasurableCharacterRanges(characterRanges);
 			Region[] stringRegions = graphics.MeasureCharacterRanges("ABC", mainFont, layoutRect, strFormat);
 			textRect = stringRegions[0].GetBounds(graphics);
+			graphics.Dispose();
 			return textRect.Width;
 		}
 
@@ -1320,8 +1328,8 @@ namespace Lantero.CodeSummarizer
 			int nIndex = (int)LineMaps[yIndex];
 			CodeLine codeline = theCodeFile.GetDocLine(nIndex);
 			if (codeline == null) return -1;
-			Graphics graphics = theControl.CreateGraphics();
-			if (position.X > marginX + graphics.MeasureString(codeline.lineText, mainFont).Width) return -1;
+			using (Graphics graphics = theControl.CreateGraphics())
+				if (position.X > marginX + graphics.MeasureString(codeline.lineText, mainFont).Width) return -1;
 			return nIndex;
 		}
 
