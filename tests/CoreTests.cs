@@ -93,7 +93,7 @@ namespace Lantero.CodeSummarizer.Tests
 			span.iStartLine = 0; span.iStartIndex = 4; span.iEndLine = 1; span.iEndIndex = 0;
 			Assert.Equal("main()\n{", file.GetStreamText(span));
 			span.iEndLine = 0; span.iEndIndex = 4;
-			Assert.Equal("", file.GetStreamText(span));
+			Assert.Equal("m", file.GetStreamText(span));
 		}
 
 		[Fact]

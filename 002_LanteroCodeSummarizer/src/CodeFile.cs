@@ -222,8 +222,8 @@ namespace Lantero.CodeSummarizer
 
 			string text = "";
 			// End offset is inclusive, so the length is endpos - startpos + 1. A single-character
-			// span (endpos == startpos) yields an empty string.
-			if (endpos > startpos && startpos >= 0 && endpos < streamCount)
+			// span (endpos == startpos) yields that character.
+			if (endpos >= startpos && startpos >= 0 && endpos < streamCount)
 				text = strTextStream.Substring(startpos, endpos - startpos + 1);
 			return text;
 		}
@@ -315,15 +315,18 @@ namespace Lantero.CodeSummarizer
 		public bool initWithCurrentDoc(bool needparse)
 		{
 			bFileSwitched = false;
-			// bEmpty stays false even when this returns false.
-			bEmpty = false;
+			// bEmpty tells whether lines are held, also when this returns false.
+			bEmpty = GetLineCount() <= 0;
 
 			if (needparse)
 			{
 				if (!getCurrentDocText())
+				{
+					bEmpty = GetLineCount() <= 0;
 					return false;
+				}
 
-				bEmpty = false;
+				bEmpty = GetLineCount() <= 0;
 				if (GetLineCount() <= 0)
 					return false;
 
@@ -391,9 +394,14 @@ namespace Lantero.CodeSummarizer
 				if (returnvalue == VSConstants.S_OK)
 				{
 					if (fullname != pbstrMkDocument)
+					{
+						if (ppunkDocData != IntPtr.Zero)
+							Marshal.Release(ppunkDocData);
 						continue;
+					}
 
 					object someObject = Marshal.GetObjectForIUnknown(ppunkDocData);
+					Marshal.Release(ppunkDocData);
 					ivsTextLines = someObject as IVsTextLines;
 
 					IVsTextManager txtMgr = Package.GetGlobalService(typeof(VsTextManagerClass)) as IVsTextManager;
@@ -581,6 +589,9 @@ namespace Lantero.CodeSummarizer
 				IConnectionPointContainer container = vsTextLines as IConnectionPointContainer;
 				if (container != null)
 				{
+					// Reading the buffer again replaces the last subscription.
+					if (connectionPoint != null && connectionCookie != 0)
+						connectionPoint.Unadvise(connectionCookie);
 					Guid textEventsId = typeof(IVsTextLinesEvents).GUID;
 					container.FindConnectionPoint(ref textEventsId, out connectionPoint);
 					connectionPoint.Advise(this, out connectionCookie);
@@ -1019,7 +1030,7 @@ namespace Lantero.CodeSummarizer
 
 			// Same 10000-line threshold as fillCodeModel: only the threaded path needs the final
 			// UI and list refresh pushed back to the UI thread from here.
-			if (GetLineCount() > 10000)
+			if (GetLineCount() >= 10000)
 			{
 				DeThreadUIUpdate upd = new DeThreadUIUpdate(this.theMainControl.UpdateUI);
 				theMainControl.Invoke(upd);
