@@ -617,8 +617,6 @@ namespace BraraVan
 		{
 			// Fills the shared stringFormat used by every DrawString in paint. NoClip lets text
 			// draw past its layout rectangle instead of being cut at the edge.
-			Graphics graphics = CreateGraphics();
-			graphics.Dispose();
 			float tabSize = MeasureCharWidth();
 
 			spaceWidth = (float)tabSize;

@@ -593,11 +593,11 @@ namespace Lantero.CodeSummarizer
 			SizeF sizeSpace = theControl.CreateGraphics().MeasureString("X", mainFont);
 			theControl.CharWidth = (int)sizeSpace.Width;
 			Graphics graphics = theControl.CreateGraphics();
+			// Adding the client height lets the last lines scroll up to the top of the
+			// control.
+			documentSize.Height = nVisibleLines * lineHeight + 2 * marginY + theControl.ClientSize.Height; // only the lines ending with '\n' counts as lines.
 			if (longestLine != -1)
 			{
-				// The client height is added as in the first measurement, so the last lines can
-				// still scroll up to the top of the control.
-				documentSize.Height = nVisibleLines * lineHeight + 2 * marginY + theControl.ClientSize.Height;
 				CodeLine codeline = theCodeFile.GetDocLine(longestLine);
 				documentSize.Width = (int)graphics.MeasureString(codeline.lineText, mainFont).Width + 2 * marginX;
 				theControl.AutoScrollMinSize = documentSize;
@@ -606,9 +606,6 @@ namespace Lantero.CodeSummarizer
 			}
 			else
 			{
-				// Adding the client height lets the last lines scroll up to the top of the
-				// control.
-				documentSize.Height = nVisibleLines * lineHeight + 2 * marginY + theControl.ClientSize.Height; // only the lines ending with '\n' counts as lines.
 				int maxWidth = 0;
 				for (int i = 0; i < nTotalLines; i++)
 				{
